@@ -88,7 +88,7 @@ namespace EvnoTor.Routes.Mobile.Pages
         /// non-blank receiver; each failed check alerts and returns before IsBusy is set, so the
         /// overlay never stays up. Zero or negative quantities pass the parse.
         /// </summary>
-        async Task ConfirmButton_Clicked(object sender, EventArgs e)
+        async void ConfirmButton_Clicked(object sender, EventArgs e)
         {
             if (this.SelectedOffer == null)
             {

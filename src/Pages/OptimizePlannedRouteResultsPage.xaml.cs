@@ -104,7 +104,7 @@ namespace EvnoTor.Routes.Mobile.Pages
         }
 
 
-        private async System.Threading.Tasks.Task MapButton_Clicked(object sender, EventArgs e)
+        private async void MapButton_Clicked(object sender, EventArgs e)
         {
             // The map page gets the same names, coordinates and legs, so both pages show one
             // route.

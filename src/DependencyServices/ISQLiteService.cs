@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace EvnoTor.Routes.Mobile.DependencyServices
+{
+    public interface ISQLiteService
+    {
+        SQLiteConnection GetConnection();
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvnoTor.Routes.Mobile.WebServiceClient
+{
+    public static class WebServiceClientFactory
+    {
+        public static IWebServiceClient GetWebServiceClient() => new WebServiceClient();
+    }
+}
