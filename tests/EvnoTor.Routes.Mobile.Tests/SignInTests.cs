@@ -1,0 +1,91 @@
+using System.Linq;
+using EvnoTor.Routes.Mobile.Pages;
+using EvnoTor.Routes.Stubs.Phone;
+using Xamarin.Forms;
+using Xunit;
+
+namespace EvnoTor.Routes.Mobile.Tests
+{
+    public class SignInTests : AppTest
+    {
+        public SignInTests(ServerFixture server) : base(server) { }
+
+        [Fact]
+        public void RightCredentialsOpenTheMenuAndTodaysRoute()
+        {
+            Assert.Equal("Version 1.0.0.0", Find<Label>("PART_Version").Text);
+
+            SignIn();
+
+            Assert.IsType<MasterDetailPage>(Phone.MainPage);
+            Assert.IsType<MenuPage>(Phone.MenuPage);
+            Assert.Equal("Course [Today]", Phone.CurrentPage.Title);
+            Assert.Equal(7, Find<ListView>("LstClients").ItemsSource.Cast<object>().Count());
+        }
+
+        [Theory]
+        [InlineData("joao", "wrong")]
+        [InlineData("", "")]
+        public void WrongCredentialsAlertInvalidLogin(string username, string password)
+        {
+            SignIn(username, password);
+
+            Assert.IsType<LoginPage>(Phone.MainPage);
+            Assert.Equal("Invalid login: Please check your login and password", Phone.LastAlert);
+            Assert.True(Find<Button>("BtnLogin").IsEnabled);
+        }
+
+        [Fact]
+        public void RememberedSignInSignsInByItselfOnTheNextStart()
+        {
+            SignIn(remember: true);
+            ForgetSession();
+
+            var next = Phone.Start();
+
+            Assert.IsType<MasterDetailPage>(next.MainPage);
+            Assert.Equal("Course [Today]", next.CurrentPage.Title);
+        }
+
+        [Fact]
+        public void WithoutRememberMeTheNextStartAsksAgain()
+        {
+            SignIn(remember: false);
+            ForgetSession();
+
+            Assert.IsType<LoginPage>(Phone.Start().MainPage);
+        }
+
+        [Fact]
+        public void MenuEntriesOpenTheirPages()
+        {
+            SignIn();
+            var expected = new[] { "Course [Yesterday]", "Course [Today]", "Course [Tomorrow]", "Next Deliveries", "Settings", "Contacts" };
+
+            for (var entry = 0; entry < expected.Length; entry++)
+            {
+                Menu(entry);
+                Assert.Equal(expected[entry], Phone.CurrentPage.Title);
+            }
+            Assert.Empty(Phone.Errors);
+        }
+
+        [Fact]
+        public void LogOutTellsTheServerAndForgetsTheRememberedSignIn()
+        {
+            SignIn(remember: true);
+
+            Menu(6);
+
+            Assert.IsType<LoginPage>(Phone.MainPage);
+            Assert.Equal(new[] { "joao" }, Store.Logouts);
+            ForgetSession();
+            Assert.IsType<LoginPage>(Phone.Start().MainPage);
+        }
+
+        /// <summary>The app is closed: only what it stored survives.</summary>
+        void ForgetSession() =>
+            typeof(Repositories.User.WebServiceRepositoryUser).GetNestedType("User", System.Reflection.BindingFlags.NonPublic)
+                .GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+}
