@@ -64,11 +64,11 @@ namespace EvnoTor.Routes.Stubs.Phone
 
             void Line(string text) => Text.AppendLine(text);
 
-            void Target(Element e, string text)
+            void Target(Element e, string text, string indent = "")
             {
                 Targets.Add(e);
                 var disabled = e is VisualElement v && !v.IsEnabled ? " (disabled)" : "";
-                Line($"[{Targets.Count}] {Kind(e)}{Name(e)}{(text.Length > 0 ? ": " + text : "")}{disabled}");
+                Line($"{indent}[{Targets.Count}] {Kind(e)}{Name(e)}{(text.Length > 0 ? ": " + text : "")}{disabled}");
             }
 
             void Walk(Element e)
@@ -99,7 +99,12 @@ namespace EvnoTor.Routes.Stubs.Phone
                         var rows = list.TemplatedItems;
                         Target(e, $"{rows.Count} rows" + (list.SelectedItem != null ? $", selected {list.ItemsSource?.Cast<object>().ToList().IndexOf(list.SelectedItem)}" : ""));
                         for (var i = 0; i < rows.Count; i++)
-                            Line($"    {i}: {Row(rows[i])}");
+                        {
+                            var switches = new List<Switch>();
+                            Line($"    {i}: {Row(rows[i], switches)}");
+                            foreach (var sw in switches)
+                                Target(sw, sw.IsToggled ? "on" : "off", "        ");
+                        }
                         return;
                     case BoxView box:
                         Line($"box{Name(e)}: {Hex(box.Color)}");
@@ -128,8 +133,8 @@ namespace EvnoTor.Routes.Stubs.Phone
 
             static string LabelText(Label label) => label.FormattedText?.ToString() ?? label.Text ?? "";
 
-            /// <summary>A list row: its labels' texts and the background colours set in its template.</summary>
-            static string Row(Cell cell)
+            /// <summary>A list row: its labels' texts and the background colours set in its template; its switches are gathered to be numbered.</summary>
+            static string Row(Cell cell, List<Switch> switches)
             {
                 var texts = new List<string>();
                 var colours = new List<string>();
@@ -143,6 +148,7 @@ namespace EvnoTor.Routes.Stubs.Phone
                     if (e is BoxView box && box.Color != Color.Default) colours.Add(Hex(box.Color));
                     if (e is Label label) texts.Add(OneLine(LabelText(label)));
                     if (e is Button button) texts.Add($"<{OneLine(button.Text)}>");
+                    if (e is Switch sw) switches.Add(sw);
                     foreach (var child in e.LogicalChildren.ToList())
                         Gather(child);
                 }

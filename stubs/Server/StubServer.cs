@@ -188,12 +188,12 @@ namespace EvnoTor.Routes.Stubs.Server
 
             app.MapGet("/Delivers", () =>
             {
-                // Pending deliveries whose client is on a route dated today or later, soonest first;
-                // the others have no next route and are left out.
+                // Pending deliveries whose client is on a route dated today or later, in stored order
+                // (the app sorts them); the others have no next route and are left out.
                 string today = Store.Day(0);
                 return Results.Ok(S.Delivers.Where(d => !d.IsDelivered)
                     .Select(d => (d, client: FindClient(d.ClientId), route: S.Routes.Where(r => string.CompareOrdinal(r.Date, today) >= 0 && r.ClientIds.Contains(d.ClientId)).OrderBy(r => r.Date).FirstOrDefault()))
-                    .Where(x => x.client != null && x.route != null).OrderBy(x => x.route.Date).ThenBy(x => x.d.Id)
+                    .Where(x => x.client != null && x.route != null)
                     .Select(x => new { x.d.Id, ClientName = x.client.Name, x.d.Content, NextPlannedRoute = x.route.Date + "T00:00:00" }).ToList());
             });
 
