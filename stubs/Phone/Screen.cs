@@ -107,7 +107,7 @@ namespace EvnoTor.Routes.Stubs.Phone
                         }
                         return;
                     case BoxView box:
-                        Line($"box{Name(e)}: {Hex(box.Color)}");
+                        Line($"box{Name(e)}: {Hex(box.Color != Color.Default ? box.Color : box.BackgroundColor)}");
                         return;
                     case Map map:
                         var region = map.VisibleRegion;
