@@ -50,11 +50,17 @@ namespace EvnoTor.Routes.Mobile.Tests
             Environment.SetEnvironmentVariable("ROUTES_PRINTERS", null);
             foreach (var file in Directory.GetFiles(ServerFixture.Folder, "*", SearchOption.AllDirectories))
                 File.Delete(file);
-            // The signed-in user is process-wide in the app, as on a phone that was switched off.
-            typeof(WebServiceRepositoryUser).GetNestedType("User", BindingFlags.NonPublic)
-                .GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetSession();
             Phone = Phone.Start();
         }
+
+        /// <summary>
+        /// The app is closed: the signed-in user, process-wide in the app, is gone, and only what it
+        /// stored survives.
+        /// </summary>
+        protected static void ForgetSession() =>
+            typeof(WebServiceRepositoryUser).GetNestedType("User", BindingFlags.NonPublic)
+                .GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
         protected T Find<T>(string name) where T : Element => Phone.Find<T>(name);
 

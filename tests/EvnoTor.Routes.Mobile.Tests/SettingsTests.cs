@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using EvnoTor.Routes.Mobile.Pages;
 using EvnoTor.Routes.Stubs.Phone;
 using Xamarin.Forms;
@@ -36,8 +35,7 @@ namespace EvnoTor.Routes.Mobile.Tests
             Assert.Equal(new[] { "Printer", "Bixolon" }, Rows(Phone));
 
             // The app is closed; the remembered sign-in opens the menu on the next start.
-            typeof(Repositories.User.WebServiceRepositoryUser).GetNestedType("User", BindingFlags.NonPublic)
-                .GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetSession();
             var next = Phone.Start();
             var menu = next.Find<ListView>("LstMenu");
             next.Do(() => menu.NotifyRowTapped(4, menu.TemplatedItems[4]));

@@ -82,10 +82,5 @@ namespace EvnoTor.Routes.Mobile.Tests
             ForgetSession();
             Assert.IsType<LoginPage>(Phone.Start().MainPage);
         }
-
-        /// <summary>The app is closed: only what it stored survives.</summary>
-        void ForgetSession() =>
-            typeof(Repositories.User.WebServiceRepositoryUser).GetNestedType("User", System.Reflection.BindingFlags.NonPublic)
-                .GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 }
