@@ -373,25 +373,19 @@ namespace EvnoTor.Routes.Mobile.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}{1}{2} is invalid.
+        ///   Looks up a localized string similar to {0} is invalid.
         /// </summary>
         internal static string FieldXInvalid {
             get {
-                // This format string has three placeholders, so string.Format needs at least three
-                // arguments or it throws FormatException. With "[", "Name" and "]" the neutral
-                // text reads "[Name] is invalid".
                 return ResourceManager.GetString("FieldXInvalid", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}{1}{2} is mandatory.
+        ///   Looks up a localized string similar to {0} is mandatory.
         /// </summary>
         internal static string FieldXMandatory {
             get {
-                // This uses the same three placeholders as FieldXInvalid. With "(", "Qty" and ")"
-                // the neutral text reads "(Qty) is mandatory". Fewer than three arguments throw
-                // FormatException.
                 return ResourceManager.GetString("FieldXMandatory", resourceCulture);
             }
         }

@@ -24,18 +24,25 @@ namespace EvnoTor.Routes.Mobile.Services
 
         public async Task<List<OptimizeRouteViewModel.OptimizeRouteLegViewModel>> OptimizeLegsAsync(Coordinate start, Coordinate end, List<ClientViewModel> clients)
         {
-            var waypoints = string.Join("|", clients.Select(c => ToText(c.Latitude, c.Longitude)));
-            var query = $"directions/json?origin={ToText(start.Latitude, start.Longitude)}&destination={ToText(end.Latitude, end.Longitude)}&waypoints={Uri.EscapeDataString("optimize:true|" + waypoints)}";
-            var response = await Http.GetAsync(new Uri(new Uri(DependencyService.Get<IConfigurationService>().DirectionsUrl), query));
-            response.EnsureSuccessStatusCode();
-            return ToLegs(JObject.Parse(await response.Content.ReadAsStringAsync()), clients);
+            try
+            {
+                var waypoints = string.Join("|", clients.Select(c => ToText(c.Latitude, c.Longitude)));
+                var query = $"directions/json?origin={ToText(start.Latitude, start.Longitude)}&destination={ToText(end.Latitude, end.Longitude)}&waypoints={Uri.EscapeDataString("optimize:true|" + waypoints)}";
+                var response = await Http.GetAsync(new Uri(new Uri(DependencyService.Get<IConfigurationService>().DirectionsUrl), query));
+                response.EnsureSuccessStatusCode();
+                return ToLegs(JObject.Parse(await response.Content.ReadAsStringAsync()), clients);
+            }
+            catch (Exception)
+            {
+                return new List<OptimizeRouteViewModel.OptimizeRouteLegViewModel>();
+            }
         }
 
         /// <summary>
         /// One leg per hop of the reply's first route: the first from the start (no start client),
         /// the last to the end (no end client), the clients in waypoint_order.
         /// </summary>
-        public static List<OptimizeRouteViewModel.OptimizeRouteLegViewModel> ToLegs(JObject reply, List<ClientViewModel> clients)
+        private static List<OptimizeRouteViewModel.OptimizeRouteLegViewModel> ToLegs(JObject reply, List<ClientViewModel> clients)
         {
             var route = reply["routes"][0];
             var order = route["waypoint_order"].Select(i => clients[(int)i]).ToList();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvnoTor.Routes.Mobile.Converters;
+using EvnoTor.Routes.Mobile.DependencyServices;
 using EvnoTor.Routes.Mobile.Forms;
 using EvnoTor.Routes.Mobile.Pages;
 using Xamarin.Forms;
@@ -82,6 +83,27 @@ namespace EvnoTor.Routes.Mobile.Tests
                 "Customers: You must select a client to continue"
             }, Phone.Alerts);
             Assert.IsType<OptimizePlannedRoutePage>(Phone.CurrentPage);
+        }
+
+        [Fact]
+        public void RefusedDirectionsLeaveTheAppRunningWithNoLegs()
+        {
+            var config = (ConfigurationService)DependencyService.Get<IConfigurationService>();
+            var url = config.DirectionsUrl;
+            config.DirectionsUrl = url + "refused/";
+            try
+            {
+                SignIn();
+                Tap("BtnOptimalRoute");
+                Pick(0, "Hotel Douro Azul");
+                Pick(1, "Hotel Douro Azul");
+                TapButton();
+            }
+            finally { config.DirectionsUrl = url; }
+
+            Assert.Empty(Phone.Errors);
+            Assert.IsType<OptimizePlannedRouteResultsPage>(Phone.CurrentPage);
+            Assert.Empty(Cells());
         }
 
         [Fact]
