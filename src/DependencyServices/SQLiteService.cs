@@ -15,7 +15,6 @@ namespace EvnoTor.Routes.Mobile.DependencyServices
         public SQLiteConnection GetConnection()
         {
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
-            Directory.CreateDirectory(folder);
             return new SQLiteConnection(Path.Combine(folder, "EvnoTorRoutes.db3"));
         }
     }
