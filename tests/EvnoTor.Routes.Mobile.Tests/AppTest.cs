@@ -39,7 +39,7 @@ namespace EvnoTor.Routes.Mobile.Tests
     [Collection("App")]
     public abstract class AppTest
     {
-        protected readonly Phone Phone;
+        protected Phone Phone;
 
         protected static Store Store => StubServer.Store;
 

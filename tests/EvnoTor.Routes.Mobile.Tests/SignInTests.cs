@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using EvnoTor.Routes.Mobile.DependencyServices;
 using EvnoTor.Routes.Mobile.Pages;
 using EvnoTor.Routes.Stubs.Phone;
 using Xamarin.Forms;
@@ -68,6 +70,57 @@ namespace EvnoTor.Routes.Mobile.Tests
                 Assert.Equal(expected[entry], Phone.CurrentPage.Title);
             }
             Assert.Empty(Phone.Errors);
+        }
+
+        /// <summary>Runs the steps with the server out of reach, as on a phone without network.</summary>
+        static void Offline(Action steps)
+        {
+            var config = (ConfigurationService)DependencyService.Get<IConfigurationService>();
+            var url = config.ServiceUrl;
+            config.ServiceUrl = "http://localhost:1/";
+            try { steps(); }
+            finally { config.ServiceUrl = url; }
+        }
+
+        [Fact]
+        public void FailedSilentSignInLeavesNoSessionForTheAppOpenedAgain()
+        {
+            SignIn(remember: true);
+            ForgetSession();
+
+            // Android keeps the process, and so the app's memory, when the app is opened again.
+            Offline(() =>
+            {
+                Assert.IsType<LoginPage>(Phone.Start().MainPage);
+                Assert.IsType<LoginPage>(Phone.Start().MainPage);
+            });
+        }
+
+        [Fact]
+        public void TheUserRememberedLastSignsInByItselfNextTime()
+        {
+            SignIn(remember: true);
+            ForgetSession();
+            Offline(() => Phone = Phone.Start());
+            SignIn("ana", "porto2024", remember: true);
+            ForgetSession();
+            Phone = Phone.Start();
+
+            Menu(6);
+
+            Assert.Equal(new[] { "ana" }, Store.Logouts);
+        }
+
+        [Fact]
+        public void LogOutWhileOfflineStillSignsOutOnThisPhone()
+        {
+            SignIn(remember: true);
+
+            Offline(() => Menu(6));
+
+            Assert.IsType<LoginPage>(Phone.MainPage);
+            ForgetSession();
+            Assert.IsType<LoginPage>(Phone.Start().MainPage);
         }
 
         [Fact]

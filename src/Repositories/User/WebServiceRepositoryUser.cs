@@ -97,9 +97,10 @@ namespace EvnoTor.Routes.Mobile.Repositories.User
                 // returns false, meaning no stored credentials.
                 var storedUser = _connection.Table<StoredUser>().First();
                 _user.Copy(storedUser);
+                _user.Token = "";
 
                 // Re-authenticates with the saved username and password rather than reusing the
-                // stored token.
+                // stored token, which is dropped above so a failed attempt leaves no session.
                 return (!string.IsNullOrWhiteSpace(_user.Username) &&
                     !string.IsNullOrWhiteSpace(_user.Password) &&
                     await LoginAsync(_user.Username, _user.Password));
@@ -144,10 +145,15 @@ namespace EvnoTor.Routes.Mobile.Repositories.User
             try
             {
                 string uri = "Account/Logout";
-                // Local state is cleared only after the server call returns; if it throws, the
-                // catch skips the clearing and the user stays signed in on the device.
+                // A failed server call (offline) does not keep the user signed in on the device.
                 await _client.PostAsync(uri, new object(), _user.Token);
+            }
+            catch (Exception)
+            {
+            }
 
+            try
+            {
                 _user.Id = "";
                 _user.Name = "";
                 _user.Password = "";
@@ -170,6 +176,8 @@ namespace EvnoTor.Routes.Mobile.Repositories.User
             try
             {
                 _connection.CreateTable<StoredUser>();
+                // The table keeps one row: the user stored last is the one signed in next time.
+                _connection.DeleteAll<StoredUser>();
                 _connection.InsertOrReplace((StoredUser)_user);
             }
             catch (Exception)
