@@ -26,18 +26,22 @@ namespace EvnoTor.Routes.Mobile.Pages {
             IsBusy = true;
 
             // Scanning runs off the UI thread so the page stays responsive while devices are
-            // found.
-            await Task.Run(() => {
-                var devices = BluetoothDevicesService.ScanDevices();
+            // found; the bound properties are set back on the UI thread. A failed scan (Bluetooth
+            // off) lists no devices.
+            try {
+                var devices = await Task.Run(() => BluetoothDevicesService.ScanDevices());
 
                 // Remove references
                 Items = devices.Select(x => new BluetoothDevice {
                     Address = x.Address,
                     Name = x.Name
                 }).ToList();
+            }
+            catch (Exception) {
+                Items = new List<BluetoothDevice>();
+            }
 
-                IsBusy = false;
-            });
+            IsBusy = false;
         }
 
         protected override void OnAppearing() {

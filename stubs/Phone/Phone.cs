@@ -242,6 +242,14 @@ namespace EvnoTor.Routes.Stubs.Phone
             return pages;
         }
 
+        /// <summary>As on Android, a shown page changed off the UI thread crashes the app (CalledFromWrongThreadException).</summary>
+        void OnPageChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (Thread.CurrentThread != Context.Owner)
+                Context.Post(() => throw new InvalidOperationException(
+                    $"Only the UI thread may change the shown page ({sender.GetType().Name}.{e.PropertyName})."));
+        }
+
         /// <summary>What a renderer does when pages come and go: Disappearing for the old, enable and Appearing for the new.</summary>
         void UpdateShownPages()
         {
@@ -254,9 +262,15 @@ namespace EvnoTor.Routes.Stubs.Phone
                 var come = now.Except(_shown).ToList();
                 _shown = now;
                 foreach (var page in gone)
+                {
+                    page.PropertyChanged -= OnPageChanged;
                     page.SendDisappearing();
+                }
                 foreach (var page in come)
+                {
                     page.IsPlatformEnabled = true;
+                    page.PropertyChanged += OnPageChanged;
+                }
                 foreach (var page in come)
                     if (Chain(MainPage).Contains(page)) // an Appearing handler may have replaced it already
                         page.SendAppearing();

@@ -33,6 +33,7 @@ namespace EvnoTor.Routes.Mobile.Tests
 
             Assert.IsType<SettingsPage>(Phone.CurrentPage);
             Assert.Equal(new[] { "Printer", "Bixolon" }, Rows(Phone));
+            Assert.Empty(Phone.Errors); // the scans' lists were set on the UI thread
 
             // The app is closed; the remembered sign-in opens the menu on the next start.
             ForgetSession();
