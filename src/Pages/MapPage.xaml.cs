@@ -38,8 +38,9 @@ namespace EvnoTor.Routes.Mobile.Pages
         /// </summary>
         public async void SetMapPointsUsingUserLocation(List<MapPointViewModel> map)
         {
-            var userLat = 0.0;
-            var userLong = 0.0;
+            // Without a position fix the map is centred on the first point, not on 0,0.
+            var userLat = map.Count > 0 ? map[0].Latitude : 0.0;
+            var userLong = map.Count > 0 ? map[0].Longitude : 0.0;
 
             var locator = Plugin.Geolocator.CrossGeolocator.Current;
             // Desired accuracy in metres for the plugin's position fix.
@@ -47,8 +48,8 @@ namespace EvnoTor.Routes.Mobile.Pages
 
             if (locator.IsGeolocationAvailable && locator.IsGeolocationEnabled)
             {
-                // Any failure or the 10-second timeout is swallowed, leaving the centre at 0,0
-                // with a 15-mile radius.
+                // Any failure or the 10-second timeout is swallowed, leaving the centre on the
+                // first point with a 15-mile radius.
                 try
                 {
                     var position = await locator.GetPositionAsync(timeoutMilliseconds: 10000);

@@ -36,7 +36,7 @@ namespace EvnoTor.Routes.Mobile.Tests
 
         [Theory]
         [InlineData("41.15,-8.61", 41.15, -8.61)]
-        [InlineData(null, 0, 0)]
+        [InlineData(null, 41.1479, -8.6045)] // no fix: the first client, Restaurante O Tripeiro
         public void MapPinsEveryClientCentredOnTheGpsFix(string gps, double latitude, double longitude)
         {
             Environment.SetEnvironmentVariable("ROUTES_GPS", gps);
