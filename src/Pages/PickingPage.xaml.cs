@@ -39,7 +39,7 @@ namespace EvnoTor.Routes.Mobile.Pages
 
             // Once a picking exists the form is read-only. The document number can be typed only
             // for manual waybill emission; other emission types leave the field disabled.
-            TxtNrDoc.IsEnabled = _picking == null && _client.WaybillEmissionType == WaybillEmissionType.Manual; ;
+            TxtNrDoc.IsEnabled = _picking == null && _client.WaybillEmissionType == WaybillEmissionType.Manual;
             TxtQtdLt.IsEnabled = _picking == null;
             // Coordinates of exactly 0,0 count as "not georeferenced". These two conditions are
             // complementary, so exactly one of the two buttons is visible.
@@ -84,7 +84,7 @@ namespace EvnoTor.Routes.Mobile.Pages
             LblOpeningClosingTime.Text = _client.StrOpeningClosingTime;
             LblRestrictionStartEndTime.Text = _client.StrRestrictionStartEndTime;
 
-            BtnOpenDocument.Clicked += BtnOpenDocument_Clicked; ;
+            BtnOpenDocument.Clicked += BtnOpenDocument_Clicked;
             BtnNotify.Clicked += BtnNotify_Clicked;
             BtnConfirm.Clicked += BtnConfirm_Clicked;
             BtnGeoRef.Clicked += BtnGeoRef_Clicked;
@@ -152,7 +152,7 @@ namespace EvnoTor.Routes.Mobile.Pages
                     var url = await DependencyService.Get<IUrlService>().UrlShortenerAsync(_picking.DocumentUrl);
                     escPos.PrintQR(url, 50, 8);
                 }
-                catch (Exception _)
+                catch (Exception)
                 {
                     // In case of error just print the url
                     escPos.PrintString(_picking.DocumentUrl);
@@ -187,7 +187,7 @@ namespace EvnoTor.Routes.Mobile.Pages
                     // address.
                     await BluetoothDevicesService.WriteAsync(bluetoothDevice.Address, "00001101-0000-1000-8000-00805F9B34FB", escPos.ToString());
                 }
-                catch (Exception _)
+                catch (Exception)
                 {
                     await DisplayAlert(Language.Error, Language.PrintError, Language.Ok);
                 }
@@ -320,15 +320,15 @@ namespace EvnoTor.Routes.Mobile.Pages
             var result = await _unit.Procedures.GetLast(clientId, _unit.User.GetToken());
             // As with pickings, a result of another type is shown as having no previous
             // procedures.
-            var responsePickigns = result as List<ProcedureDetailsViewModel>;
+            var responseProcedures = result as List<ProcedureDetailsViewModel>;
             LtLastProceduresContent.Children.Clear();
-            if (responsePickigns == null || !responsePickigns.Any())
+            if (responseProcedures == null || !responseProcedures.Any())
             {
                 LtLastProceduresContent.Children.Add(new Label { Text = Language.NoPreviousProcesses, FontSize = 16 });
             }
             else
             {
-                foreach (var procedure in responsePickigns)
+                foreach (var procedure in responseProcedures)
                 {
                     AppendProceduresToGrid(LtLastProceduresContent, procedure);
                 }
@@ -393,7 +393,7 @@ namespace EvnoTor.Routes.Mobile.Pages
                         await DisplayAlert(Language.Error, Language.ErrorGeoreferencingClient, Language.Ok);
                     }
                 }
-                catch (Exception e1)
+                catch (Exception)
                 {
                     await DisplayAlert(Language.Error, Language.ErrorRetrievingGPS, Language.Ok);
                 }
@@ -425,7 +425,7 @@ namespace EvnoTor.Routes.Mobile.Pages
                 // 0 litres rather than blocking the save.
                 _picking.QtdPickedLt = double.Parse(TxtQtdLt.Text);
             }
-            catch (Exception _)
+            catch (Exception)
             {
                 _picking.QtdPickedLt = 0;
             }
@@ -448,7 +448,7 @@ namespace EvnoTor.Routes.Mobile.Pages
             {
                 await DisplayAlert(Language.Error, s.Message, Language.Ok);
             }
-            catch (Exception _)
+            catch (Exception)
             {
                 // There was an error send or saving the information
                 await DisplayAlert(Language.Error, Language.ErrorSavePicking, Language.Ok);
