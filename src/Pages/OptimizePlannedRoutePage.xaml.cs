@@ -83,12 +83,12 @@ namespace EvnoTor.Routes.Mobile.Pages
 
         public IRoutesService RoutesService => DependencyService.Get<IRoutesService>();
 
-        public static readonly BindableProperty ResultsProperty = BindableProperty.Create("Items", typeof(List<SelectableClientViewModel>), typeof(OptimizePlannedRoutePage), null, BindingMode.OneWay);
+        public static readonly BindableProperty ItemsProperty = BindableProperty.Create("Items", typeof(List<SelectableClientViewModel>), typeof(OptimizePlannedRoutePage), null, BindingMode.OneWay);
 
         public List<SelectableClientViewModel> Items
         {
-            get { return (List<SelectableClientViewModel>)GetValue(ResultsProperty); }
-            set { SetValue(ResultsProperty, value); }
+            get { return (List<SelectableClientViewModel>)GetValue(ItemsProperty); }
+            set { SetValue(ItemsProperty, value); }
         }
 
         public static readonly BindableProperty SelectableStartLocationProperty = BindableProperty.Create("SelectableStartLocation", typeof(List<SelectableLocation>), typeof(OptimizePlannedRoutePage), null, BindingMode.OneWay);
